@@ -126,7 +126,7 @@ namespace Solveto.Net.Packets.UI.WinForms
 			this._DeleteButton = new System.Windows.Forms.ToolStripButton();
 			this._SplitContainer = new System.Windows.Forms.SplitContainer();
 			this._PropertyControl = new Solveto.Net.Packets.UI.WinForms.PacketPropertyControl();
-			this._PrintDocument = new Solveto.Net.Packets.UI.WinForms.PacketPrintDocument();
+			this._PrintDocument = new Solveto.Net.Packets.UI.PacketPrintDocument();
 			this._PrintPictureFileDialog = new System.Windows.Forms.SaveFileDialog();
 			this._SaveFileDialog = new System.Windows.Forms.SaveFileDialog();
 			this._OpenFileDialog = new System.Windows.Forms.OpenFileDialog();
@@ -468,6 +468,7 @@ namespace Solveto.Net.Packets.UI.WinForms
 			// _DragDropHandler
 			// 
 			this._DragDropHandler.TargetControl = this;
+			this._DragDropHandler.DragDropFiles += new System.EventHandler<Solveto.Windows.Forms.DragDropEventArgs<System.IO.FileInfo[]>>(this.OnDragDropFiles);
 			// 
 			// _ImportFileDialog
 			// 
@@ -822,6 +823,33 @@ namespace Solveto.Net.Packets.UI.WinForms
 					FileInfo fi = new FileInfo(name);
 					doc.Packets.Read(fi);
 				}
+			}
+			catch (Exception ex)
+			{
+				OnError(ex);
+			}
+		}
+
+		private void OnDragDropFiles(object sender, DragDropEventArgs<FileInfo[]> e)
+		{
+			e.Effect = DragDropEffects.Copy;
+			if (e.IsPreview)
+				return;
+			try
+			{
+				if (!CheckProductRegistration())
+					return;
+
+				// A single saved document replaces the current one, as File > Open does; other
+				// files are read into the current document, as Edit > Import does.
+				FileInfo[] files = e.FormattedData;
+				if (files.Length == 1 && string.Equals(files[0].Extension, PacketDocument.DefaultFileExtension, StringComparison.OrdinalIgnoreCase))
+				{
+					OpenFile(files[0]);
+					return;
+				}
+				foreach (FileInfo fi in files)
+					PacketDocument.Packets.Read(fi);
 			}
 			catch (Exception ex)
 			{
