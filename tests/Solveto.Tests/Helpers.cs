@@ -144,6 +144,12 @@ namespace Solveto.Tests
 			return seen;
 		}
 
+		public static bool Ok(Form form)
+		{
+			form.DialogResult = DialogResult.OK;
+			return true;
+		}
+
 		/// <summary>
 		/// Answers Mono's file dialog as a user does: types the path and presses Open or Save.
 		/// </summary>
