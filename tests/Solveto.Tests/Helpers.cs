@@ -39,6 +39,19 @@ namespace Solveto.Tests
 			Udp(2.5, A, 5001, C, 7, "data", "Ping"),
 		};
 
+		/// <summary>
+		/// count packets from A to B labelled "Query 0", "Query 1" and so on.
+		/// </summary>
+		public static PacketDocument Queries(int count)
+		{
+			return Load(Enumerable.Range(0, count).Select(i => Udp(i, A, 5000, B, 53, "dns", "Query " + i)).ToArray());
+		}
+
+		public static string TempPath(string extension)
+		{
+			return Path.Combine(Path.GetTempPath(), Guid.NewGuid() + extension);
+		}
+
 		public static string Text(params string[] packets)
 		{
 			return "<?xml version=\"1.0\"?><pdml>" + string.Concat(packets) + "</pdml>";
@@ -53,7 +66,7 @@ namespace Solveto.Tests
 
 		public static FileInfo Write(params string[] packets)
 		{
-			FileInfo file = new FileInfo(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".pdml"));
+			FileInfo file = new FileInfo(TempPath(".pdml"));
 			File.WriteAllText(file.FullName, Text(packets), Encoding.UTF8);
 			return file;
 		}
@@ -117,6 +130,11 @@ namespace Solveto.Tests
 		public static PacketDataGridView Grid(PacketForm form)
 		{
 			return Field<PacketDataGridView>(form, "_PacketDataGridView");
+		}
+
+		public static TreeView Tree(PacketForm form)
+		{
+			return Field<PacketPropertyControl>(form, "_PropertyControl").Controls.OfType<TreeView>().Single();
 		}
 
 		/// <summary>

@@ -27,7 +27,7 @@ namespace Solveto.Tests
 		[Fact]
 		public void TransactionalFileStreamReplacesTheFileOnlyOnCommit()
 		{
-			FileInfo file = new FileInfo(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml"));
+			FileInfo file = new FileInfo(Pdml.TempPath(".xml"));
 			File.WriteAllText(file.FullName, "old");
 			using (TransactionalFileStream stream = new TransactionalFileStream(file))
 				stream.Write(Encoding.ASCII.GetBytes("new"), 0, 3);

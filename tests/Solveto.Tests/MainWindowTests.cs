@@ -22,11 +22,6 @@ namespace Solveto.Tests
 			return doc.Packets.Select(p => doc.GetDisplayText(p)).ToArray();
 		}
 
-		static string TempFile(string extension)
-		{
-			return Path.Combine(Path.GetTempPath(), Guid.NewGuid() + extension);
-		}
-
 		[Fact]
 		public void MainWindowHoldsItsMenusAndCountsAllAndVisiblePackets()
 		{
@@ -48,7 +43,7 @@ namespace Solveto.Tests
 		[Fact]
 		public void SavedDocumentOpensWithItsPacketsSegmentsAndViewSettings()
 		{
-			string path = TempFile(PacketDocument.DefaultFileExtension);
+			string path = Pdml.TempPath(PacketDocument.DefaultFileExtension);
 			using (PacketForm form = UI.ShowMainWindow())
 			{
 				form.PacketDocument = Pdml.Load(Pdml.ThreeHosts);
@@ -77,7 +72,7 @@ namespace Solveto.Tests
 		[Fact]
 		public void FileNamedOnTheCommandLineOpensAfterLoadingAndAnUnreadableOneShowsTheError()
 		{
-			string path = TempFile(PacketDocument.DefaultFileExtension);
+			string path = Pdml.TempPath(PacketDocument.DefaultFileExtension);
 			Pdml.Load(Pdml.ThreeHosts).WriteTo(new FileInfo(path));
 			using (PacketForm form = new PacketForm())
 			{
@@ -151,7 +146,7 @@ namespace Solveto.Tests
 				UI.Grid(form).SelectAll();
 				UI.Idle();
 
-				TreeView tree = UI.Field<PacketPropertyControl>(form, "_PropertyControl").Controls.OfType<TreeView>().Single();
+				TreeView tree = UI.Tree(form);
 				Func<TreeNodeCollection, string[]> names = nodes => nodes.Cast<TreeNode>().Select(n => ((PacketUISegment)n.Tag).Name).ToArray();
 				Assert.Equal(new[] { "data", "dns", "geninfo", "ip", "udp" }, names(tree.Nodes).OrderBy(n => n));
 				TreeNode ip = tree.Nodes.Cast<TreeNode>().Single(n => n.Text == "IP");
@@ -175,7 +170,7 @@ namespace Solveto.Tests
 				PacketDataGridView grid = UI.Grid(form);
 				grid.Rows[0].Selected = true;
 				UI.Idle();
-				TreeView tree = UI.Field<PacketPropertyControl>(form, "_PropertyControl").Controls.OfType<TreeView>().Single();
+				TreeView tree = UI.Tree(form);
 				tree.SelectedNode = tree.Nodes.Cast<TreeNode>().Single(n => n.Text == "Query");
 
 				UI.Menu(form, "Edit").ShowDropDown();
@@ -194,7 +189,7 @@ namespace Solveto.Tests
 		[Fact]
 		public void DroppedCaptureAddsItsPacketsAndDroppedDocumentReplacesTheDocument()
 		{
-			string saved = TempFile(PacketDocument.DefaultFileExtension);
+			string saved = Pdml.TempPath(PacketDocument.DefaultFileExtension);
 			Pdml.Load(Pdml.ThreeHosts[2]).WriteTo(new FileInfo(saved));
 			string capture = Pdml.Write(Pdml.ThreeHosts).FullName;
 			using (PacketForm form = UI.ShowMainWindow())

@@ -69,7 +69,7 @@ namespace Solveto.Tests
 		[Fact]
 		public void RemovingARangeOfIndexesRemovesThoseItemsInOneBatchedEvent()
 		{
-			PacketDocument doc = Pdml.Load(Enumerable.Range(0, 5).Select(i => Pdml.Udp(i, Pdml.A, 5000, Pdml.B, 53, "dns", "Query " + i)).ToArray());
+			PacketDocument doc = Pdml.Queries(5);
 			List<CollectionChangeEventArgs<Packet>> events = new List<CollectionChangeEventArgs<Packet>>();
 			doc.Packets.Changed += (s, e) => events.Add(e);
 			doc.Packets.RemoveRange(new[] { 1, 3, 4 });

@@ -14,11 +14,6 @@ namespace Solveto.Tests
 {
 	public class PrintTests
 	{
-		static PacketDocument LongDocument(int count)
-		{
-			return Pdml.Load(Enumerable.Range(0, count).Select(i => Pdml.Udp(i, Pdml.A, 5000, Pdml.B, 53, "dns", "Query " + i)).ToArray());
-		}
-
 		static int LightGrayPixels(string path)
 		{
 			using (Bitmap bitmap = new Bitmap(path))
@@ -32,15 +27,10 @@ namespace Solveto.Tests
 			}
 		}
 
-		static string TempPng()
-		{
-			return Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".png");
-		}
-
 		[Fact]
 		public void LongDocumentSpreadsOverPagesAndAPageRangeSkipsTheFirstAndStopsAtTheLast()
 		{
-			PacketPrintDocument pd = new PacketPrintDocument { PacketDocument = LongDocument(200) };
+			PacketPrintDocument pd = new PacketPrintDocument { PacketDocument = Pdml.Queries(200) };
 			PreviewPrintController preview = new PreviewPrintController();
 			pd.PrintController = preview;
 			pd.Print();
@@ -62,8 +52,8 @@ namespace Solveto.Tests
 		[Fact]
 		public void PrintedPagesBecomeNumberedPicturesWithTheWaterMarkOnlyWhenItIsSet()
 		{
-			PacketPrintDocument pd = new PacketPrintDocument { PacketDocument = LongDocument(200) };
-			string plain = TempPng(), marked = TempPng();
+			PacketPrintDocument pd = new PacketPrintDocument { PacketDocument = Pdml.Queries(200) };
+			string plain = Pdml.TempPath(".png"), marked = Pdml.TempPath(".png");
 			using (ImageFilePrintController controller = new ImageFilePrintController(plain))
 			{
 				pd.PrintController = controller;
@@ -86,7 +76,7 @@ namespace Solveto.Tests
 		{
 			using (PacketForm form = UI.ShowMainWindow())
 			{
-				form.PacketDocument = LongDocument(3);
+				form.PacketDocument = Pdml.Queries(3);
 				Assert.Equal(new[] { "AboutForm", "PrintPreviewDialog" }, UI.Answering(() => UI.Menu(form, "File", "Print Preview").PerformClick()));
 				PacketPrintDocument pd = UI.Field<PacketPrintDocument>(form, "_PrintDocument");
 				Assert.Equal("Unregistered", pd.WaterMarkText);
@@ -99,7 +89,7 @@ namespace Solveto.Tests
 		{
 			using (PacketForm form = UI.ShowMainWindow())
 			{
-				form.PacketDocument = LongDocument(3);
+				form.PacketDocument = Pdml.Queries(3);
 				PacketPrintDocument pd = UI.Field<PacketPrintDocument>(form, "_PrintDocument");
 				int pages = 0;
 				pd.PrintPage += (s, e) => pages++;
@@ -111,10 +101,10 @@ namespace Solveto.Tests
 		[Fact]
 		public void SavedPictureHasTheAskedWidthAndTheMeasuredHeightOfAllPackets()
 		{
-			string path = TempPng();
+			string path = Pdml.TempPath(".png");
 			using (PacketForm form = UI.ShowMainWindow())
 			{
-				PacketDocument doc = LongDocument(30);
+				PacketDocument doc = Pdml.Queries(30);
 				form.PacketDocument = doc;
 				UI.Answering(() => UI.Menu(form, "File", "Save Picture").PerformClick(), f =>
 					f is PacketSavePictureDialog ? UI.Ok(f)

@@ -103,7 +103,7 @@ namespace Solveto.Tests
 			free.Start();
 			int port = ((IPEndPoint)free.LocalEndpoint).Port;
 			free.Stop();
-			string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+			string folder = Pdml.TempPath("");
 			HttpListener server = Stubs.VendorServer.Start(port, folder);
 			object url = Settings.Default["Solveto_jp_co_solveto_www_RegSvc"];
 			Settings.Default["Solveto_jp_co_solveto_www_RegSvc"] = "http://127.0.0.1:" + port + "/Regist/RegSvc.asmx";
