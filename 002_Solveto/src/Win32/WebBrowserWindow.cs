@@ -15,14 +15,20 @@ namespace Solveto.Win32
         [ComImport, TypeLibType(4160), Guid("85CB6900-4D95-11CF-960C-0080C7F4EE85")]
         private interface IShellWindows : IEnumerable
         {
-            [TypeLibFunc(0x40), DispId(0x60020003)]
-            void Register(object pid, int HWND, int swClass, out int plCookie);
-            [TypeLibFunc(0x40), DispId(0x60020004)]
-            void RegisterPending(int lThreadId, ref object pvarloc, ref object pvarlocRoot, int swClass, out int plCookie);
+            [DispId(0x60020000)]
+            int Count { get; }
             [DispId(0)]
             object Item(object index);
             [DispId(-4)]
             IEnumerator GetEnumerator();
+            [TypeLibFunc(0x40), DispId(0x60020003)]
+            void Register(object pid, int HWND, int swClass, out int plCookie);
+            [TypeLibFunc(0x40), DispId(0x60020004)]
+            void RegisterPending(int lThreadId, ref object pvarloc, ref object pvarlocRoot, int swClass, out int plCookie);
+            [TypeLibFunc(0x40), DispId(0x60020005)]
+            void Revoke(int lCookie);
+            [DispId(0x60020006), TypeLibFunc(0x40)]
+            void OnNavigate(int lCookie, ref object pvarloc);
             [TypeLibFunc(0x40), DispId(0x60020007)]
             void OnActivated(int lCookie, bool fActive);
             [TypeLibFunc(0x40), DispId(0x60020008)]
@@ -31,12 +37,6 @@ namespace Solveto.Win32
             void OnCreated(int lCookie, object punk);
             [DispId(0x6002000A), TypeLibFunc(0x40)]
             void ProcessAttachDetach(bool fAttach);
-            [TypeLibFunc(0x40), DispId(0x60020005)]
-            void Revoke(int lCookie);
-            [DispId(0x60020006), TypeLibFunc(0x40)]
-            void OnNavigate(int lCookie, ref object pvarloc);
-            [DispId(0x60020000)]
-            int Count { get; }
         }
 
         internal enum WebBrowserReadyState

@@ -238,6 +238,8 @@ namespace Solveto.Windows.Forms
 			Logging.Assert(1 == forms.Count, "Forms.Count={0}", forms.Count);
 			foreach (HtmlElement form in forms)
 			{
+				form.InvokeMember("submit");
+				return true;
 			}
 			return false;
 		}
