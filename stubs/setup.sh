@@ -4,7 +4,7 @@
 # tool behind the tethereal.exe stand-in.
 set -e
 missing=""
-for package in mono-devel libgdiplus xvfb xauth x11-apps imagemagick tshark cups printer-driver-cups-pdf; do
+for package in mono-devel libgdiplus xvfb xauth tshark cups printer-driver-cups-pdf; do
 	dpkg -s "$package" >/dev/null 2>&1 || missing="$missing $package"
 done
 if [ -n "$missing" ]; then

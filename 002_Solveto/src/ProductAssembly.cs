@@ -103,7 +103,7 @@ namespace Solveto
 
 		/// <summary>
 		/// The first read starts the trial; it is over once more than TrialDays have passed since.
-		/// A stored start that can't be read counts as over.
+		/// A stored start that can't be read, or one later than now, counts as over.
 		/// </summary>
 		public bool IsTrialExpired
 		{
@@ -121,7 +121,7 @@ namespace Solveto
 					start = DateTime.UtcNow;
 					SetValue(TrialStartValueName, start.ToString("o", CultureInfo.InvariantCulture));
 				}
-				else if (!DateTime.TryParse(text, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out start))
+				else if (!DateTime.TryParse(text, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out start) || start > DateTime.UtcNow)
 				{
 					return -1;
 				}
