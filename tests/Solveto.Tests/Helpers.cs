@@ -8,9 +8,6 @@ using System.Windows.Forms;
 using Solveto.Net.Packets;
 using Solveto.Net.Packets.UI;
 using Solveto.Net.Packets.UI.WinForms;
-using Xunit;
-
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Solveto.Tests
 {
@@ -170,9 +167,12 @@ namespace Solveto.Tests
 
 		/// <summary>
 		/// Answers Mono's file dialog as a user does: types the path and presses Open or Save.
+		/// Any other window is left unanswered.
 		/// </summary>
-		public static bool Choose(FileDialog dialog, string path)
+		public static bool Choose(Form form, FileDialog dialog, string path)
 		{
+			if (form != typeof(CommonDialog).GetField("form", Private).GetValue(dialog))
+				return false;
 			((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", Private).GetValue(dialog)).Text = path;
 			typeof(FileDialog).GetMethod("OnClickOpenSaveButton", Private).Invoke(dialog, new object[] { null, EventArgs.Empty });
 			return true;

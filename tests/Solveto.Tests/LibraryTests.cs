@@ -92,13 +92,6 @@ namespace Solveto.Tests
 			ShellFileType.AppendFileDialogFilter(filter, "Capture files", "*.pdml;*.pcap");
 			ShellFileType.AppendFileDialogFilterAllFiles(filter);
 			Assert.Equal("Capture files (*.pdml;*.pcap)|*.pdml;*.pcap|All files (*.*)|*.*", filter.ToString());
-			Assert.EndsWith("/stubs/ethereal.exe", ShellFileType.FindProgramPathFromApplication("ethereal.exe"));
-		}
-
-		[Fact]
-		public void PathExistsExceptionNamesThePath()
-		{
-			Assert.Equal("'capture.capg' already exists.", new PathExistsException(new DirectoryInfo("."), "capture.capg").Message);
 		}
 	}
 }

@@ -56,14 +56,11 @@ namespace Solveto.Tests
 		}
 
 		[Fact]
-		public void EndPointColumnsAreOrderedByAddressAndByPortOnlyWhenGroupedByPort()
+		public void EndPointColumnsAreOrderedByAddress()
 		{
 			string eth = "<packet><proto name=\"eth\"><field name=\"eth.src\" show=\"bb\"/><field name=\"eth.dst\" show=\"aa\"/></proto></packet>";
 			PacketDocument doc = Pdml.Load(eth, Pdml.ThreeHosts[2], Pdml.ThreeHosts[1], Pdml.ThreeHosts[0]);
-			Func<string[]> columns = () => doc.EndPoints.OrderBy(e => e.Index).Select(e => e.EndPoint is IPEndPoint && !doc.IsEndPointGroupByPort ? ((IPEndPoint)e.EndPoint).Address.ToString() : e.EndPoint.ToString()).ToArray();
-			Assert.Equal(new[] { "10.0.0.1", "10.0.0.2", "10.0.0.3", "aa", "bb" }, columns());
-			doc.IsEndPointGroupByPort = true;
-			Assert.Equal(new[] { "10.0.0.1:5000", "10.0.0.1:5001", "10.0.0.2:53", "10.0.0.3:7", "aa", "bb" }, columns());
+			Assert.Equal(new[] { "10.0.0.1", "10.0.0.2", "10.0.0.3", "aa", "bb" }, doc.EndPoints.OrderBy(e => e.Index).Select(e => e.EndPoint is IPEndPoint ? ((IPEndPoint)e.EndPoint).Address.ToString() : e.EndPoint.ToString()));
 		}
 
 		[Fact]

@@ -27,6 +27,12 @@ namespace Solveto.Tests
 			}
 		}
 
+		static void SavePicture(PacketForm form, string path)
+		{
+			UI.Answering(() => UI.Menu(form, "File", "Save Picture").PerformClick(), f =>
+				f is PacketSavePictureDialog ? UI.Ok(f) : UI.Choose(f, UI.Field<SaveFileDialog>(form, "_PrintPictureFileDialog"), path));
+		}
+
 		[Fact]
 		public void LongDocumentSpreadsOverPagesAndAPageRangeSkipsTheFirstAndStopsAtTheLast()
 		{
@@ -87,36 +93,41 @@ namespace Solveto.Tests
 		[Fact]
 		public void PrintSendsThePagesToThePrinter()
 		{
+			string picture = Pdml.TempPath(".png");
 			using (PacketForm form = UI.ShowMainWindow())
 			{
 				form.PacketDocument = Pdml.Queries(3);
+				SavePicture(form, picture);
+				File.Delete(picture);
+
 				PacketPrintDocument pd = UI.Field<PacketPrintDocument>(form, "_PrintDocument");
 				int pages = 0;
 				pd.PrintPage += (s, e) => pages++;
 				Assert.Equal(new[] { "AboutForm", "DialogForm" }, UI.Answering(() => UI.Menu(form, "File", "Print").PerformClick(), f => !(f is AboutForm) && UI.Ok(f)));
 				Assert.Equal(1, pages);
+				Assert.False(File.Exists(picture));
 			}
 		}
 
 		[Fact]
-		public void SavedPictureHasTheAskedWidthAndTheMeasuredHeightOfAllPackets()
+		public void SavedPictureHasTheAskedWidthTheMeasuredHeightOfAllPacketsAndAWhiteGround()
 		{
-			string path = Pdml.TempPath(".png");
+			string path = Pdml.TempPath(".jpg");
 			using (PacketForm form = UI.ShowMainWindow())
 			{
 				PacketDocument doc = Pdml.Queries(30);
 				form.PacketDocument = doc;
-				UI.Answering(() => UI.Menu(form, "File", "Save Picture").PerformClick(), f =>
-					f is PacketSavePictureDialog ? UI.Ok(f)
-					: f is AboutForm ? false
-					: UI.Choose(UI.Field<SaveFileDialog>(form, "_PrintPictureFileDialog"), path));
+				SavePicture(form, path);
 
 				Size measured;
 				using (Bitmap bitmap = new Bitmap(800, 1))
 				using (Graphics g = Graphics.FromImage(bitmap))
 					measured = doc.Render(g, PacketRenderOptions.All, new Rectangle(0, 0, 800, 0));
-				using (Image image = Image.FromFile(path))
+				using (Bitmap image = new Bitmap(path))
+				{
 					Assert.Equal(measured, image.Size);
+					Assert.True(image.GetPixel(image.Width - 1, 0).GetBrightness() > 0.9f);
+				}
 			}
 		}
 	}

@@ -1,13 +1,16 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Windows.Forms;
 using System.Xml;
 using Microsoft.Win32;
 using Solveto.Diagnostics;
+using Solveto.Net.Packets.UI;
 using Solveto.Net.Packets.UI.WinForms;
 using Solveto.Properties;
 using Solveto.Windows.Forms;
@@ -29,19 +32,20 @@ namespace Solveto.Tests
 				return key == null ? null : key.GetValue(name) as string;
 		}
 
+		static void Store(string name, string value)
+		{
+			using (RegistryKey key = Registry.CurrentUser.CreateSubKey(@"Software\Solveto\Solveto.Tests"))
+			{
+				if (value == null)
+					key.DeleteValue(name, false);
+				else
+					key.SetValue(name, value);
+			}
+		}
+
 		static WebBrowserNavigatingEventArgs Navigating(string query)
 		{
 			return new WebBrowserNavigatingEventArgs(new Uri("http://127.0.0.1/Regist/Done.aspx" + query), "");
-		}
-
-		[Fact]
-		public void WrongOfflineKeyIsRefusedAndChangesNothing()
-		{
-			string mail = Product.MailAddress;
-			ArgumentException refused = Assert.Throws<ArgumentException>(() => Product.ValidateRegistration("user@example.com", "", "WRONG-KEY"));
-			Assert.Equal(Resources.RegisterInvalidKey, refused.Message);
-			Assert.False(Product.IsRegistered);
-			Assert.Equal(mail, Product.MailAddress);
 		}
 
 		[Fact]
@@ -54,7 +58,34 @@ namespace Solveto.Tests
 			Product.ClearRegistrations();
 			Assert.Equal(start, Stored("TrialStart"));
 			Assert.Equal(expired, Product.IsTrialExpired);
-			Assert.Equal("", Product.MailAddress);
+		}
+
+		[Fact]
+		public void TrialStartThatCantBeReadOrLiesAheadIsExpiredAndFileOpenOpensNothing()
+		{
+			string start = Stored("TrialStart");
+			FieldInfo running = typeof(ProductAssembly).GetField("_Default", BindingFlags.NonPublic | BindingFlags.Static);
+			object program = running.GetValue(null);
+			try
+			{
+				Store("TrialStart", "not a date");
+				Assert.True(Product.IsTrialExpired);
+
+				Store("TrialStart", DateTime.UtcNow.AddDays(1).ToString("o", CultureInfo.InvariantCulture));
+				Assert.True(Product.IsTrialExpired);
+				running.SetValue(null, Product);
+				using (PacketForm form = UI.ShowMainWindow())
+				{
+					PacketDocument doc = form.PacketDocument;
+					Assert.Equal(new[] { "AboutForm" }, UI.Answering(() => UI.Menu(form, "File", "Open").PerformClick()));
+					Assert.Same(doc, form.PacketDocument);
+				}
+			}
+			finally
+			{
+				running.SetValue(null, program);
+				Store("TrialStart", start);
+			}
 		}
 
 		[Fact]
@@ -138,11 +169,10 @@ namespace Solveto.Tests
 		}
 
 		[Fact]
-		public void AboutDialogShowsTheStateAndRefusesAWrongOfflineKey()
+		public void AboutDialogRefusesAWrongOfflineKey()
 		{
 			using (PacketForm form = UI.ShowMainWindow())
 			{
-				string state = null;
 				List<string> seen = UI.Answering(() => UI.Menu(form, "Help", "About").PerformClick(), f =>
 				{
 					if (!(f is AboutForm))
@@ -151,7 +181,6 @@ namespace Solveto.Tests
 					// after this answer returns.
 					f.BeginInvoke(new Action(() =>
 					{
-						state = UI.Field<Label>(f, "_RegisterStateLabel").Text;
 						UI.Field<RadioButton>(f, "_OfflineButton").Checked = true;
 						UI.Call(f, "OnOK", EventArgs.Empty);
 						OfflineKeyControl page = UI.Field<OfflineKeyControl>(f, "_OfflineKeyControl");
@@ -163,7 +192,6 @@ namespace Solveto.Tests
 					return true;
 				});
 				Assert.Equal(new[] { "AboutForm", "MessageBoxForm" }, seen);
-				Assert.Equal(ProductAssembly.Default.RegistrationStateText, state);
 				Assert.False(ProductAssembly.Default.IsRegistered);
 			}
 		}

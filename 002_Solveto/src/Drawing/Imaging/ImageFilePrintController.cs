@@ -213,6 +213,11 @@ namespace Solveto.Drawing.Imaging {
 
                 _Graphics = Graphics.FromImage(_Image);
                 Logging.Assert(_Graphics != null, "Graphics does not exists");
+                // A new bitmap is black where nothing is drawn once saved without transparency
+                // (JPEG), so its page starts white as paper does.
+                if (!IsMetafile) {
+                    _Graphics.Clear(Color.White);
+                }
 
                 return _Graphics;
 

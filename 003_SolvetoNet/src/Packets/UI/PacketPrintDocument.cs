@@ -35,6 +35,15 @@ namespace Solveto.Net.Packets.UI
         {
             base.OnPrintPage(e);
 
+            // On a printer page Display means 1/100 inch; points scaled by 0.72 are the same unit,
+            // and Mono places text on them as it places lines. Bitmap and preview pages stay.
+            var g = e.Graphics;
+            if (g.PageUnit == GraphicsUnit.Display && g.DpiX > 96)
+            {
+                g.PageUnit = GraphicsUnit.Point;
+                g.ScaleTransform(0.72f, 0.72f);
+            }
+
             // The watermark is drawn first so the packet text renders on top of it.
             PrintWaterMark(e);
 

@@ -921,8 +921,9 @@ namespace Solveto.Net.Packets.UI.WinForms
 			PacketPrintDocument pd = GetPrintDocument();
 			Logging.Assert(pd != null, "PrintDocument");
 			// The print document is a shared field also used by print and preview, so its page
-			// settings are restored in the finally block.
+			// settings and its print controller are restored in the finally block.
 			PageSettings oldSettings = pd.DefaultPageSettings;
+			PrintController oldController = pd.PrintController;
 
 			try
 			{
@@ -988,6 +989,7 @@ namespace Solveto.Net.Packets.UI.WinForms
 				// keep it.
 				pd.PacketDocument = null;
 				pd.DefaultPageSettings = oldSettings;
+				pd.PrintController = oldController;
 			}
 		}
 
@@ -997,6 +999,8 @@ namespace Solveto.Net.Packets.UI.WinForms
 			{
 				PacketPrintDocument pd = GetPrintDocument();
 				Logging.Assert(pd != null, "PrintDocument");
+				// The dialogs may leave their own print controller on the shared document.
+				PrintController oldController = pd.PrintController;
 				try
 				{
 					frm.Document = pd;
@@ -1013,6 +1017,7 @@ namespace Solveto.Net.Packets.UI.WinForms
 				finally
 				{
 					pd.PacketDocument = null;
+					pd.PrintController = oldController;
 				}
 			}
 		}
@@ -1023,6 +1028,8 @@ namespace Solveto.Net.Packets.UI.WinForms
 			{
 				PacketPrintDocument pd = GetPrintDocument();
 				Logging.Assert(pd != null, "PrintDocument");
+				// The dialogs may leave their own print controller on the shared document.
+				PrintController oldController = pd.PrintController;
 				try
 				{
 					dlg.Document = pd;
@@ -1039,6 +1046,7 @@ namespace Solveto.Net.Packets.UI.WinForms
 				finally
 				{
 					pd.PacketDocument = null;
+					pd.PrintController = oldController;
 				}
 			}
 		}
