@@ -11,8 +11,11 @@ if [ -n "$missing" ]; then
 	apt-get update
 	DEBIAN_FRONTEND=noninteractive apt-get install -y $missing
 fi
-pgrep -x cupsd >/dev/null || cupsd
-for i in 1 2 3 4 5 6 7 8 9 10; do [ "$(LC_ALL=C lpstat -r 2>/dev/null)" = "scheduler is running" ] && break; sleep 1; done
+for i in $(seq 30); do
+	[ "$(LC_ALL=C lpstat -r 2>/dev/null)" = "scheduler is running" ] && break
+	pgrep -x cupsd >/dev/null || cupsd
+	sleep 1
+done
 if ! lpstat -p PDF >/dev/null 2>&1; then
 	lpadmin -p PDF -E -v cups-pdf:/ -P /usr/share/ppd/cups-pdf/CUPS-PDF_opt.ppd
 	lpadmin -d PDF
