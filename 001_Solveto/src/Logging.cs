@@ -88,12 +88,18 @@ namespace Solveto
 
 		/// <summary>
 		/// Only an exception or a timer forces formatting here; otherwise format and args go
-		/// straight to the TraceSource. Enabled is checked before Format so a disabled source costs
-		/// no string building.
+		/// straight to the TraceSource, and a format without args goes as the message itself, as
+		/// Format appends it. Enabled is checked before Format so a disabled source costs no string
+		/// building.
 		/// </summary>
 		protected static void TraceEvent(TraceEventType eventType, int id, Exception err, Stopwatch timer, string format, params object[] args) {
 			if ((err == null) && (timer == null)) {
-				TraceEvent(eventType, id, format, args);
+				if ((args == null) || (args.Length == 0)) {
+					TraceEvent(eventType, id, format);
+				}
+				else {
+					TraceEvent(eventType, id, format, args);
+				}
 				return;
 			}
 			if (!Enabled) {

@@ -107,9 +107,13 @@ namespace Solveto {
         protected static void TraceEvent(TraceEventType eventType, int id, Exception err, Stopwatch timer, string format, params object[] args) {
 
             // With neither an exception nor a timer there is nothing to compose, so the format and
-            // arguments go straight to the trace source.
+            // arguments go straight to the trace source; a format without arguments goes as the
+            // message itself, as Format appends it.
             if (err == null && timer == null) {
-                TraceEvent(eventType, id, format, args);
+                if (args == null || args.Length == 0)
+                    TraceEvent(eventType, id, format);
+                else
+                    TraceEvent(eventType, id, format, args);
                 return;
             }
 

@@ -13,7 +13,7 @@ namespace Solveto
     /// </summary>
     public class ResourceLoader
     {
-        private static IDictionary<string, byte[]> _Buffers = new Dictionary<string, byte[]>();
+        private static IDictionary<string, byte[]> _Buffers = new System.Collections.Concurrent.ConcurrentDictionary<string, byte[]>();
 
         public static XmlDocument GetXmlDocument(Type type, string fileName, bool throwOnNotFound)
         {

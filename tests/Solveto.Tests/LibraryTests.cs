@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using Solveto.Drawing.Imaging;
@@ -41,6 +43,28 @@ namespace Solveto.Tests
 				Assert.Throws<ObjectDisposedException>(() => stream.Length);
 			}
 			Assert.Equal("new", File.ReadAllText(file.FullName));
+
+			// A target that already ends in .tmp keeps its content until the commit.
+			FileInfo tmp = new FileInfo(Path.ChangeExtension(file.FullName, ".tmp"));
+			File.WriteAllText(tmp.FullName, "old");
+			using (TransactionalFileStream stream = new TransactionalFileStream(tmp))
+				stream.Write(Encoding.ASCII.GetBytes("new"), 0, 3);
+			Assert.Equal("old", File.ReadAllText(tmp.FullName));
+		}
+
+		[Fact]
+		public void EachPartLogsAFailureWhoseTextHoldsBraces()
+		{
+			foreach (Assembly part in new[] { typeof(Net.Packets.UI.WinForms.PacketForm).Assembly, typeof(TransactionalFileStream).Assembly, typeof(Net.Packets.Packet).Assembly })
+			{
+				Type logging = part.GetType("Solveto.Logging");
+				StringWriter log = new StringWriter();
+				TraceListener listener = new TextWriterTraceListener(log);
+				logging.GetMethod("AddTraceListener").Invoke(null, new object[] { listener });
+				logging.GetMethod("Fail", new[] { typeof(string), typeof(object[]) }).Invoke(null, new object[] { "{0} failed", new object[] { "{x}" } });
+				logging.GetMethod("RemoveTraceListener").Invoke(null, new object[] { listener });
+				Assert.Contains("{x} failed", log.ToString());
+			}
 		}
 
 		[Fact]

@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Windows.Forms;
 using Solveto.Net.Packets;
 using Solveto.Net.Packets.UI;
@@ -58,6 +61,11 @@ namespace Solveto.Tests
 				Assert.Empty(UI.Answering(() => UI.Menu(form, "File", "Save").PerformClick()));
 				Assert.Equal(2, PacketDocument.ReadFrom(new FileInfo(path)).Packets.Count);
 			}
+
+			// A file that holds anything else is refused before it is built.
+			using (FileStream stream = File.Create(path))
+				new BinaryFormatter().Serialize(stream, new List<string> { "x" });
+			Assert.Throws<SerializationException>(() => PacketDocument.ReadFrom(new FileInfo(path)));
 		}
 
 		/// <summary>

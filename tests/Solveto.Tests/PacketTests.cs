@@ -25,6 +25,12 @@ namespace Solveto.Tests
 			doc.Packets.Read(new FileInfo(Path.Combine(Path.GetDirectoryName(typeof(PacketTests).Assembly.Location), "Data", "three-hosts.pcap")));
 			Assert.Equal("10.0.0.1:5000>10.0.0.2:53 10.0.0.2:53>10.0.0.1:5000 10.0.0.1:5001>10.0.0.3:7 10.0.0.3:7>10.0.0.1:5001", EndPoints(doc));
 			Assert.Equal(new DateTime(2023, 11, 14, 22, 13, 21, 250, DateTimeKind.Utc), doc.Packets[1].Timestamp.ToUniversalTime());
+
+			// PDML that breaks off goes to the tool too, without the packets read before the break.
+			string cut = Pdml.TempPath(".pdml");
+			File.WriteAllText(cut, "<pdml>" + Pdml.ThreeHosts[0] + Pdml.ThreeHosts[1].Substring(0, 300));
+			Assert.Throws<System.Xml.XmlException>(() => doc.Packets.Read(new FileInfo(cut)));
+			Assert.Equal(4, doc.Packets.Count);
 		}
 
 		[Fact]
@@ -71,6 +77,10 @@ namespace Solveto.Tests
 			doc.Packets.Changed += (s, e) => events.Add(e);
 			doc.Packets.RemoveRange(new[] { 1, 3, 4 });
 			Assert.Equal(new[] { "Query 0", "Query 2" }, doc.Packets.Select(p => doc.GetDisplayText(p)));
+			Assert.Equal(CollectionChangeAction.Refresh, events.Single().Action);
+
+			events.Clear();
+			doc.Packets[1] = doc.Packets[0];
 			Assert.Equal(CollectionChangeAction.Refresh, events.Single().Action);
 		}
 	}

@@ -64,7 +64,11 @@ namespace Solveto.Tests
 			{
 				pd.PrintController = controller;
 				pd.Print();
+				// A second job through the same controller starts again at the name as given.
+				File.Delete(plain);
+				pd.Print();
 			}
+			Assert.True(File.Exists(plain));
 			Assert.True(File.Exists(Path.ChangeExtension(plain, null) + "-2.png"));
 
 			pd.WaterMarkText = "Unregistered";

@@ -21,6 +21,12 @@ namespace Solveto.Collection
             OnChanged(CollectionChangeAction.Add, index, item);
         }
 
+        protected override void SetItem(int index, T item)
+        {
+            base.SetItem(index, item);
+            this.OnRefreshed();
+        }
+
         protected override void RemoveItem(int index)
         {
             T item = this[index];

@@ -24,7 +24,8 @@ namespace Solveto.IO
 
         /// <summary>
         /// Writes go to a sibling file with the extension changed to .tmp. For C:\d\a.xml that is
-        /// C:\d\a.tmp, so two target files that differ only in extension share one temporary file.
+        /// C:\d\a.tmp, so two target files that differ only in extension share one temporary file;
+        /// a target that is already C:\d\a.tmp writes to C:\d\a.tmp.tmp.
         /// FileShare.None blocks a second concurrent writer of that same path.
         /// </summary>
         public TransactionalFileStream(FileInfo file, bool autoCommit)
@@ -67,7 +68,7 @@ namespace Solveto.IO
         /// File extension tag for the transaction in-progress file to avoid a name-collision using
         /// Path.GetTempFileName.
         /// </summary>
-        private string TemporaryFilePath { get { return Path.ChangeExtension(_FileInfo.FullName, ".tmp"); } }
+        private string TemporaryFilePath { get { string tmp = Path.ChangeExtension(_FileInfo.FullName, ".tmp"); return String.Equals(tmp, _FileInfo.FullName, StringComparison.OrdinalIgnoreCase) ? tmp + ".tmp" : tmp; } }
 
         /// <summary>
         /// Deletes the existing output file so the temporary file can take its place.

@@ -21,7 +21,7 @@ namespace Solveto.Win32
         {
             var o = CreateInternetShortcut();
             var l = (IUniformResourceLocatorW)o;
-            l.SetUrl(uri.ToString(), 0);
+            l.SetUrl(uri.AbsoluteUri, 0);
             var f = (IPersistFile)o;
             f.Save(file.FullName, false);
         }

@@ -123,8 +123,9 @@ namespace Solveto.Net.Packets
 			get 
 			{
 				// The stored value is converted to local time, so comparisons and differences use
-				// local time on both sides.
-				return _Timestamp.ToLocalTime();
+				// local time on both sides. A missing timestamp stays MinValue, which a zone ahead
+				// of UTC would otherwise move.
+				return _Timestamp == DateTime.MinValue ? _Timestamp : _Timestamp.ToLocalTime();
 			}
 		}
 

@@ -130,6 +130,7 @@ namespace Solveto.Net.Packets
 			// The whole load, including the fallback reader, runs inside one batch, so listeners
 			// see one batch of events.
 			BeginBatch();
+			int count = Count;
 			try 
 			{
 				try 
@@ -144,7 +145,12 @@ namespace Solveto.Net.Packets
 				{
 					Logging.Verbose("PDML failed, try using Ethereal: {0}", ex);
 
-					// If PDML parsing throws, the file is read again through the external tool.
+					// If PDML parsing throws, the packets it added are dropped and the file is read
+					// again through the external tool.
+					while (Count > count)
+					{
+						RemoveAt(Count - 1);
+					}
 					var reader = new EtherealPacketReader();
 					reader.Load(this, fileName);						
 					Sort();

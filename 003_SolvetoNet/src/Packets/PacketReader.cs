@@ -437,9 +437,11 @@ namespace Solveto.Net.Packets
 			startInfo.UseShellExecute = false;
 			startInfo.CreateNoWindow = true;
 
-			Process process = Process.Start(startInfo);
-			// Output is parsed as it streams from the process.
-			Load(list, process.StandardOutput);
+			using (Process process = Process.Start(startInfo))
+			{
+				// Output is parsed as it streams from the process.
+				Load(list, process.StandardOutput);
+			}
 		}
 	}
 }

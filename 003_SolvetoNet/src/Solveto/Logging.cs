@@ -79,10 +79,14 @@ namespace Solveto
         protected static void TraceEvent(TraceEventType eventType, int id, Exception err, Stopwatch timer, string format, params object[] args)
         {
             // Without an error or a timer, the format and arguments go straight to the
-            // TraceSource. Otherwise the full text is built first.
+            // TraceSource, and a format without arguments goes as the message itself, as Format
+            // appends it. Otherwise the full text is built first.
             if (err == null && timer == null)
             {
-                TraceEvent(eventType, id, format, args);
+                if (args == null || args.Length == 0)
+                    TraceEvent(eventType, id, format);
+                else
+                    TraceEvent(eventType, id, format, args);
                 return;
             }
 

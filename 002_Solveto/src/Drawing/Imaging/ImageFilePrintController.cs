@@ -30,6 +30,11 @@ namespace Solveto.Drawing.Imaging {
         string _FileName;
 
         /// <summary>
+        /// Name of the file as given, which each print job starts from.
+        /// </summary>
+        readonly string _GivenFileName;
+
+        /// <summary>
         /// Name of the file to render
         /// </summary>
         FileInfo _File;
@@ -61,7 +66,7 @@ namespace Solveto.Drawing.Imaging {
         public ImageFilePrintController(string fileName, ImageCodecInfo encoder, EncoderParameters   encoderParameters) {
 
             Logging.ValidateArgumentIsNotNullNorEmpty(fileName, "fileName");
-            _FileName = fileName;
+            _FileName = _GivenFileName = fileName;
             if (encoder == null) {
                 // Without an explicit encoder the codec is chosen from the file extension; if none
                 // is found it stays null and IsMetafile treats the output as a metafile.
@@ -94,9 +99,11 @@ namespace Solveto.Drawing.Imaging {
         public override void OnStartPrint(PrintDocument document, PrintEventArgs e) {
             Logging.Verbose("ImageFilePrintController.OnStartPrint");
             base.OnStartPrint(document, e);
-            // Both are reset so a reused controller numbers its pages from 1 again.
+            // All are reset so a reused controller numbers its pages from 1 again, the first
+            // under the name as given.
             this._PageIndex = 0;
             this._File = null;
+            this._FileName = _GivenFileName;
         }
 
         /// <summary>

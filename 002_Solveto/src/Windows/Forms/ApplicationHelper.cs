@@ -78,6 +78,7 @@ namespace Solveto.Windows.Forms
 			catch(Exception ex)
 			{
 				ShowUnexpectedError(ex);
+				return;
 			}
 			throw new ArgumentException();
 		}

@@ -18,6 +18,10 @@ namespace Solveto.Windows.Forms
 			{
 				components.Dispose();
 			}
+			if (disposing && (_IconPictureBox.Image != null))
+			{
+				_IconPictureBox.Image.Dispose();
+			}
 			base.Dispose(disposing);
 		}
 

@@ -105,6 +105,7 @@ namespace Solveto.Net.Packets.UI
 			using(var stream = fileName.Open(FileMode.Open, FileAccess.Read, FileShare.Read))
 			{
 				var bf = new BinaryFormatter();
+				bf.Binder = new DocumentBinder();
 
 				Logging.Verbose("Deserializing...");
 				var d = bf.Deserialize(stream);
@@ -118,6 +119,25 @@ namespace Solveto.Net.Packets.UI
 				}
 
 				return doc;
+			}
+		}
+
+		// binds only the types that a packet document holds, so a file cannot choose other types to build
+		private sealed class DocumentBinder : SerializationBinder
+		{
+			private static readonly Type[] _Types = {
+				typeof(PacketDocument), typeof(PacketCollection), typeof(Packet), typeof(PacketSegmentCollection), typeof(PacketSegment),
+				typeof(IList<Packet>), typeof(List<Packet>), typeof(Packet[]), typeof(IList<PacketSegment>), typeof(List<PacketSegment>), typeof(PacketSegment[]),
+			};
+
+			public override Type BindToType(string assemblyName, string typeName)
+			{
+				foreach(var type in _Types)
+				{
+					if(type.FullName == typeName && type.Assembly.GetName().Name == new System.Reflection.AssemblyName(assemblyName).Name)
+						return type;
+				}
+				throw new SerializationException(typeName);
 			}
 		}
 
