@@ -132,9 +132,10 @@ namespace Solveto.Net.Packets.UI
 
 			public override Type BindToType(string assemblyName, string typeName)
 			{
+				var name = new System.Reflection.AssemblyName(assemblyName).Name;
 				foreach(var type in _Types)
 				{
-					if(type.FullName == typeName && type.Assembly.GetName().Name == new System.Reflection.AssemblyName(assemblyName).Name)
+					if(type.FullName == typeName && type.Assembly.GetName().Name == name)
 						return type;
 				}
 				throw new SerializationException(typeName);
