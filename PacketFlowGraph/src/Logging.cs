@@ -351,18 +351,18 @@ namespace Solveto
 		/// reclaimed in the same call. The summary is logged and also returned.
 		/// </summary>
 		public static string ForceGCCollect() {
-			long wsMemAvail = System.Environment.WorkingSet;
-			long tmBytesAvail = GC.GetTotalMemory(false);
+			long workingSetBefore = System.Environment.WorkingSet;
+			long totalMemoryBefore = GC.GetTotalMemory(false);
 			var timer = Stopwatch.StartNew();
 			GC.Collect();
 			GC.WaitForPendingFinalizers();
 			GC.Collect();
 			timer.Stop();
-			long wsMemEnd = System.Environment.WorkingSet;
-			long tmBytesEnd = GC.GetTotalMemory(false);
+			long workingSetAfter = System.Environment.WorkingSet;
+			long totalMemoryAfter = GC.GetTotalMemory(false);
 			// The text reads WorkingSet/TotalMemory before, then after, e.g.
 			// "WorkingSet=1,000/TotalMemory=800->900/600".
-			string s = string.Format("GC.Collect() done in {0}: WorkingSet={1:#,0}/TotalMemory={2:#,0}->{3:#,0}/{4:#,0}", timer.Elapsed, wsMemAvail, tmBytesAvail, wsMemEnd, tmBytesEnd);
+			string s = string.Format("GC.Collect() done in {0}: WorkingSet={1:#,0}/TotalMemory={2:#,0}->{3:#,0}/{4:#,0}", timer.Elapsed, workingSetBefore, totalMemoryBefore, workingSetAfter, totalMemoryAfter);
 			Verbose(s);
 			return s;
 		}

@@ -40,12 +40,12 @@ namespace Solveto {
             // Falls back to this literal only when the executing assembly or its name cannot be
             // read, so the trace source name is never null.
             string name = "Solveto";
-            AssemblyName gAssemblyName = null;
-            Assembly gAssembly = Assembly.GetExecutingAssembly();
-            if (gAssembly != null) {
-                gAssemblyName = gAssembly.GetName();
-                if (gAssemblyName != null) {
-                    name = gAssemblyName.Name;
+            AssemblyName assemblyName = null;
+            Assembly assembly = Assembly.GetExecutingAssembly();
+            if (assembly != null) {
+                assemblyName = assembly.GetName();
+                if (assemblyName != null) {
+                    name = assemblyName.Name;
                 }
             }
 
@@ -53,10 +53,10 @@ namespace Solveto {
             // left to the listeners configured for this name.
             _TraceSource = new TraceSource(name, System.Diagnostics.SourceLevels.All);
 
-            if (gAssemblyName != null) {
+            if (assemblyName != null) {
                 // Skipped when the assembly name was unavailable, since there is no full name or
                 // code base to report.
-                Verbose("Logging starts for {0} at {1}", gAssemblyName.FullName, gAssemblyName.CodeBase);
+                Verbose("Logging starts for {0} at {1}", assemblyName.FullName, assemblyName.CodeBase);
             }
         }
 

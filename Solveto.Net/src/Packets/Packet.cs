@@ -276,9 +276,9 @@ namespace Solveto.Net.Packets
 				if (udp != null) 
 				{			
 					int udpSource = udp.Segments.GetValueByName<int>("udp.srcport");
-					int upvDest = udp.Segments.GetValueByName<int>("udp.dstport");
+					int udpDest = udp.Segments.GetValueByName<int>("udp.dstport");
 					source = new IPEndPoint(srcAddress, udpSource);
-					destination = new IPEndPoint(dstAddress, upvDest);
+					destination = new IPEndPoint(dstAddress, udpDest);
 					return;
 				}
 

@@ -269,10 +269,10 @@ namespace Solveto.Net.Packets
 			Logging.Assert(reader.NodeType == XmlNodeType.Element, "NodeType={0}", reader.NodeType);
 			Logging.Assert((reader.LocalName == "proto") || (reader.LocalName == "field"), "LocalName={0}", reader.LocalName);
 
-			string hideString = reader.GetAttribute("hide");
+			string attribute = reader.GetAttribute("hide");
 			// The comparison ignores case. The whole subtree is skipped, including any timestamp
 			// field inside it.
-			if (String.Equals(hideString, "yes", StringComparison.OrdinalIgnoreCase)) 
+			if (String.Equals(attribute, "yes", StringComparison.OrdinalIgnoreCase)) 
 			{
 				// This value is not very interesting - skip it
 				reader.Skip();
@@ -288,20 +288,20 @@ namespace Solveto.Net.Packets
 			// Optional
 			string show = reader.GetAttribute("show");
 
-			hideString = reader.GetAttribute("size");
+			attribute = reader.GetAttribute("size");
 			int size;
 			// A missing or non-integer size becomes -1; pos is handled the same way below.
-			if (String.IsNullOrEmpty(hideString) || !int.TryParse(hideString, out size))
+			if (String.IsNullOrEmpty(attribute) || !int.TryParse(attribute, out size))
 			{
-				Logging.Verbose("size={0}", hideString);
+				Logging.Verbose("size={0}", attribute);
 				size = -1;
 			}
 			
-			hideString = reader.GetAttribute("pos");
+			attribute = reader.GetAttribute("pos");
 			int offset;
-			if (String.IsNullOrEmpty(hideString) || !int.TryParse(hideString, out offset))
+			if (String.IsNullOrEmpty(attribute) || !int.TryParse(attribute, out offset))
 			{
-				Logging.Verbose("pos={0}", hideString);
+				Logging.Verbose("pos={0}", attribute);
 				offset = -1;
 			}			
 			
@@ -330,8 +330,8 @@ namespace Solveto.Net.Packets
 				case "timestamp":
 				{
 					// The value is the number of seconds since the Unix epoch
-					double localTimestampSeconds;						
-					if (!double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out localTimestampSeconds)) 
+					double timestampSeconds;						
+					if (!double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out timestampSeconds)) 
 					{
 						// An unparseable value leaves the timestamp unchanged.
 						Logging.Fail("{0} not a valid double value", value);
@@ -339,7 +339,7 @@ namespace Solveto.Net.Packets
 					else 
 					{
 						// Get the ticks, rounded to the closest tick
-						long ticks = (long)Math.Round(localTimestampSeconds * TimeSpan.TicksPerSecond);
+						long ticks = (long)Math.Round(timestampSeconds * TimeSpan.TicksPerSecond);
 						ticks += UnixDateTimeOrigin.Ticks;
 						timestamp = new DateTime(ticks, DateTimeKind.Utc);
 						Logging.Verbose("Timestamp: {0} {1}", timestamp, ticks);

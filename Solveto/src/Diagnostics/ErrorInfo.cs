@@ -73,10 +73,10 @@ namespace Solveto.Diagnostics
         protected void WriteEnvironmentTo(XmlWriter writer)
         {
             writer.WriteStartElement("environment");
-            ProductAssembly ascSupport = ProductAssembly.Default;
-            if (ascSupport != null)
+            ProductAssembly product = ProductAssembly.Default;
+            if (product != null)
             {
-                ascSupport.WriteSupportInfoTo(writer);
+                product.WriteSupportInfoTo(writer);
             }
             writer.WriteElementString("OS", Environment.OSVersion.ToString());
             writer.WriteElementString("IE", WebBrowserWindow.IeVersionText);

@@ -73,7 +73,7 @@ namespace Solveto.IO
         /// <summary>
         /// Deletes the existing output file so the temporary file can take its place.
         /// </summary>
-        private void RotateBackup()
+        private void DeleteExistingFile()
         {
             FileInfo file = _FileInfo;
             if (file.Exists)
@@ -121,7 +121,7 @@ namespace Solveto.IO
                 this.stm = null;
                 // File.Move will not overwrite, so the old target is deleted first. If the move
                 // then fails, neither file is left at the target path.
-                RotateBackup();
+                DeleteExistingFile();
                 File.Move(tmp, file.FullName);
                 file.Refresh();
             }

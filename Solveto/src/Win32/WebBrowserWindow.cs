@@ -270,9 +270,9 @@ namespace Solveto.Win32
                     return null;
                 }
                 Type typeHtmlDocument = typeof(HtmlDocument);
-                Assembly assWinForms = typeHtmlDocument.Assembly;
-                Logging.Assert(assWinForms != null, "typeof(HtmlDocument).Assembly");
-                Type typeHtmlShimManager = assWinForms.GetType("System.Windows.Forms.HtmlShimManager", true);
+                Assembly winFormsAssembly = typeHtmlDocument.Assembly;
+                Logging.Assert(winFormsAssembly != null, "typeof(HtmlDocument).Assembly");
+                Type typeHtmlShimManager = winFormsAssembly.GetType("System.Windows.Forms.HtmlShimManager", true);
                 object oShimManager = Activator.CreateInstance(typeHtmlShimManager, true);
                 Logging.Assert(oShimManager != null, "HtmlShimManager");
                 object oInstance = Activator.CreateInstance(typeHtmlDocument, BindingFlags.CreateInstance | BindingFlags.NonPublic | BindingFlags.Instance, null,

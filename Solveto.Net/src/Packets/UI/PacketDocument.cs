@@ -361,16 +361,16 @@ namespace Solveto.Net.Packets.UI
 		// returns true if one or more paths are added
 		private bool AddPrimarySegment(Packet packet)
 		{
-			var segmentses = new List<PacketSegment>();
+			var primarySegments = new List<PacketSegment>();
 
 			var last = packet.Segments.Last;
 			if(last != null)
-				segmentses.Add(last);
+				primarySegments.Add(last);
 
-			if(segmentses.Count <= 0)
+			if(primarySegments.Count <= 0)
 				return false;
 
-			var paths = new List<string>(segmentses.Count);
+			var paths = new List<string>(primarySegments.Count);
 			foreach(var kvp in packet.Segments.GetAllChildrenWithPath())
 			{
 				var path = kvp.Key;
@@ -382,7 +382,7 @@ namespace Solveto.Net.Packets.UI
 				var seg = kvp.Value;
 				if(IsSegmentVisible(path))
 					return false;
-				foreach(var seg2 in segmentses)
+				foreach(var seg2 in primarySegments)
 				{
 					if(object.ReferenceEquals(seg2, seg))
 					{
@@ -390,14 +390,14 @@ namespace Solveto.Net.Packets.UI
 					}
 				}
 			}
-			Logging.Assert(paths.Count == segmentses.Count, "{0} != {1}", paths.Count, segmentses.Count);
+			Logging.Assert(paths.Count == primarySegments.Count, "{0} != {1}", paths.Count, primarySegments.Count);
 
-			bool bValue = false;
+			bool added = false;
 			foreach(var path in paths)
 			{
-				bValue |= SetSegmentVisible(path, true);
+				added |= SetSegmentVisible(path, true);
 			}
-			return bValue;
+			return added;
 		}
 
 		#region Endpoint Management
@@ -630,7 +630,7 @@ namespace Solveto.Net.Packets.UI
 				columnHeaderHeight = sz1.Height;
 			}
 			Logging.Verbose("RenderColumnHeaders: y={0}, ColumnHeaderHeight={1}", y0, columnHeaderHeight);
-			var groupByMac = !IsEndPointGroupByPort;
+			var groupByAddress = !IsEndPointGroupByPort;
 			lock(packetEndPoints)
 			{
 				foreach(var endPoint in packetEndPoints)
@@ -638,23 +638,23 @@ namespace Solveto.Net.Packets.UI
 					var x0 = bounds.X + (int) Math.Round(endPoint.Index*endPointWidth);
 					var endPointValue = endPoint.EndPoint; // real endpoint
 					string name;
-					var ep2 = endPointValue as IPEndPoint;
-					if(ep2 != null)
+					var ipEndPoint = endPointValue as IPEndPoint;
+					if(ipEndPoint != null)
 					{
-						var addr = ep2.Address;
+						var addr = ipEndPoint.Address;
 						Logging.Assert(addr != null, "Address");
-						if(groupByMac)
+						if(groupByAddress)
 						{
 							name = addr.ToString();
 						}
 						else if (!addr.Equals(previousAddress))
 						{
 							previousAddress = addr;
-							name = addr + lineBreak + ep2.Port;
+							name = addr + lineBreak + ipEndPoint.Port;
 						}
 						else
 						{
-							name = ep2.Port.ToString();
+							name = ipEndPoint.Port.ToString();
 						}
 					}
 					else
@@ -681,17 +681,17 @@ namespace Solveto.Net.Packets.UI
 			string sTime;
 			if(IsTimeRelative)
 			{
-				var datTime = pkt.GetTimeStampRelativeSeconds(Packets.First);
-				if(datTime < 0)
+				var seconds = pkt.GetTimeStampRelativeSeconds(Packets.First);
+				if(seconds < 0)
 					return Size.Empty;
-				sTime = datTime.ToString("0.0000000");
+				sTime = seconds.ToString("0.0000000");
 			}
 			else
 			{
-				var datTime = pkt.Timestamp;
-				if(datTime <= DateTime.MinValue || datTime >= DateTime.MaxValue)
+				var timestamp = pkt.Timestamp;
+				if(timestamp <= DateTime.MinValue || timestamp >= DateTime.MaxValue)
 					return Size.Empty;
-				sTime = datTime.ToString("HH:mm:ss.fffffff");
+				sTime = timestamp.ToString("HH:mm:ss.fffffff");
 			}
 
 			Size sz;

@@ -123,8 +123,8 @@ namespace Solveto.Net.Packets.UI.WinForms
 			for (int i = 0; i < RowCount; ++i) {
 				// The template style affects only new cells, so existing rows get the format
 				// individually and are repainted.
-				DataGridViewRow rowTemplate = Rows.SharedRow(i);
-				rowTemplate.Cells[idx].Style.Format = format;
+				DataGridViewRow row = Rows.SharedRow(i);
+				row.Cells[idx].Style.Format = format;
 				UpdateCellValue(idx, i);
 			}
 		}
@@ -262,9 +262,9 @@ namespace Solveto.Net.Packets.UI.WinForms
 		/// Lazy: the selection is read when enumerated, not when the property is read. A missing
 		/// document is only logged, not stopped.
 		/// </summary>
-		public IEnumerable<Packet> SelectedPackets => selfSelectedPackets();
+		public IEnumerable<Packet> SelectedPackets => GetSelectedPackets();
 
-		private IEnumerable<Packet> selfSelectedPackets() {
+		private IEnumerable<Packet> GetSelectedPackets() {
 			var doc = this.PacketDocument; Logging.Assert(doc != null, "PacketDocument");
 			var pkts = doc.Packets; Logging.Assert(pkts != null, "doc.Packets");
 			foreach (DataGridViewRow row in this.SelectedRows) {
@@ -274,9 +274,9 @@ namespace Solveto.Net.Packets.UI.WinForms
 			}
 		}
 
-		public IEnumerable<int> SelectedRowIndexes => selfSelectedRowIndexes();
+		public IEnumerable<int> SelectedRowIndexes => GetSelectedRowIndexes();
 
-		private IEnumerable<int> selfSelectedRowIndexes() {
+		private IEnumerable<int> GetSelectedRowIndexes() {
 			foreach (DataGridViewRow row in this.SelectedRows) {
 				int rowIndex = row.Index;
 				yield return rowIndex;

@@ -362,7 +362,7 @@ namespace Solveto.Net.Packets.UI.WinForms
 			this._ViewEndPointsGroupByPortMenuItem.CheckOnClick = true;
 			this._ViewEndPointsGroupByPortMenuItem.Name = "_ViewEndPointsGroupByPortMenuItem";
 			resources.ApplyResources(this._ViewEndPointsGroupByPortMenuItem, "_ViewEndPointsGroupByPortMenuItem");
-			this._ViewEndPointsGroupByPortMenuItem.Click += new System.EventHandler(this.OnViewIgnorePortColumns);
+			this._ViewEndPointsGroupByPortMenuItem.Click += new System.EventHandler(this.OnViewEndPointsGroupByPort);
 			// 
 			// toolStrip1
 			// 
@@ -1183,7 +1183,7 @@ namespace Solveto.Net.Packets.UI.WinForms
 			doc.IsTimeRelative = _ViewTimeRelativeMenuItem.Checked;
 		}
 
-		private void OnViewIgnorePortColumns(object sender, EventArgs e)
+		private void OnViewEndPointsGroupByPort(object sender, EventArgs e)
 		{
 			PacketDocument doc = PacketDocument;
 			Logging.Assert(doc != null, "PacketDocument");
