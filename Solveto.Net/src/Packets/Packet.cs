@@ -157,8 +157,8 @@ namespace Solveto.Net.Packets
 				return -1;
 			}
 
-			// Packets 1.5 seconds apart differ by 15,000,000 ticks. Dividing by 10e6 (10,000,000
-			// ticks per second) gives 1.5.
+			// Packets 1.5 seconds apart differ by 15,000,000 ticks. Dividing by TicksPerSecond
+			// (10,000,000) gives 1.5.
 			long ticks = thisTimestamp.Ticks - basePacketTimestamp.Ticks;
 			// A base packet later than this one returns -1, the same as a missing timestamp.
 			if (ticks < 0) 
@@ -167,7 +167,7 @@ namespace Solveto.Net.Packets
 				return -1;
 			}
 
-			return ticks / 10e6;
+			return (double)ticks / TimeSpan.TicksPerSecond;
 		}
 
 		public static int CompareTimeStamp(object v1, object v2) 

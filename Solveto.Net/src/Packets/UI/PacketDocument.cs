@@ -684,14 +684,14 @@ namespace Solveto.Net.Packets.UI
 				var seconds = pkt.GetTimeStampRelativeSeconds(Packets.First);
 				if(seconds < 0)
 					return Size.Empty;
-				sTime = seconds.ToString("0.0000000");
+				sTime = seconds.ToString(Packet.DefaultTimeStampRelativeFormat);
 			}
 			else
 			{
 				var timestamp = pkt.Timestamp;
 				if(timestamp <= DateTime.MinValue || timestamp >= DateTime.MaxValue)
 					return Size.Empty;
-				sTime = timestamp.ToString("HH:mm:ss.fffffff");
+				sTime = timestamp.ToString(Packet.DefaultTimeStampFormat);
 			}
 
 			Size sz;

@@ -117,7 +117,7 @@ namespace Solveto.Net.Packets.UI.WinForms
 			}
 			// Relative times show seconds to 7 decimals, e.g. 1.2500000; absolute times show down
 			// to 100 ns ticks.
-			var format = doc.IsTimeRelative ? "0.0000000" : "HH:mm:ss.fffffff";
+			var format = doc.IsTimeRelative ? Packet.DefaultTimeStampRelativeFormat : Packet.DefaultTimeStampFormat;
 			column.CellTemplate.Style.Format = format;
 			int idx = column.Index;
 			for (int i = 0; i < RowCount; ++i) {
