@@ -155,7 +155,7 @@ namespace Solveto
 		#region Formatting helpers
 
 		protected static string Format(Exception err, string format, params object[] args) {
-			return Format(err, (Stopwatch)null, format, args);
+			return Format(err, null, format, args);
 		}
 
 		protected static string Format(Exception err, Stopwatch timer, string format, params object[] args) {
@@ -217,23 +217,23 @@ namespace Solveto
 		#region TraceEvent convenience methods with Trace*.LogLevel predetermined
 
 		public static void Verbose(string format, params object[] args) {
-			TraceEvent(TraceEventType.Verbose, 0, (Exception)null, format, args);
+			TraceEvent(TraceEventType.Verbose, 0, null, format, args);
 		}
 
 		public static void Verbose(Stopwatch timer, string format, params object[] args) {
-			TraceEvent(TraceEventType.Verbose, 0, (Exception)null, timer, format, args);
+			TraceEvent(TraceEventType.Verbose, 0, null, timer, format, args);
 		}
 
 		public static void Information(string format, params object[] args) {
-			TraceEvent(TraceEventType.Information, 0, (Exception)null, format, args);
+			TraceEvent(TraceEventType.Information, 0, null, format, args);
 		}
 
 		public static void Information(Stopwatch timer, string format, params object[] args) {
-			TraceEvent(TraceEventType.Information, 0, (Exception)null, timer, format, args);
+			TraceEvent(TraceEventType.Information, 0, null, timer, format, args);
 		}
 
 		public static void Warning(string format, params object[] args) {
-			TraceEvent(TraceEventType.Warning, 0, (Exception)null, format, args);
+			TraceEvent(TraceEventType.Warning, 0, null, format, args);
 		}
 
 		/// <summary>
@@ -248,11 +248,11 @@ namespace Solveto
 		}
 
 		public static void Start(string format, params object[] args) {
-			TraceEvent(TraceEventType.Start, 0, (Exception)null, format, args);
+			TraceEvent(TraceEventType.Start, 0, null, format, args);
 		}
 
 		public static void Stop(string format, params object[] args) {
-			TraceEvent(TraceEventType.Stop, 0, (Exception)null, format, args);
+			TraceEvent(TraceEventType.Stop, 0, null, format, args);
 		}
 
 		#endregion
@@ -292,13 +292,13 @@ namespace Solveto
 
 		[DebuggerNonUserCode]
 		public static void Fail(Exception err) {
-			Fail(err, null, (object[])null);
+			Fail(err, null, null);
 		}
 
 		[DebuggerNonUserCode]
 		public static void Fail(Exception err, string format, params object[] args) {
 			string s = Format(err, format, args);
-			Error((Exception)null, s);
+			Error(null, s);
 			if (IsAssertUIEnabled) {
 				if (GetKeyState(0x10) < 0) {
 					// SHIFT+Assert turns off the assert UI

@@ -270,7 +270,7 @@ namespace Solveto {
         }
 
         public static void Error(Exception err) {
-            TraceEvent(TraceEventType.Error, 0, err, (string)null);
+            TraceEvent(TraceEventType.Error, 0, err, null);
         }
 
         public static void Error(Exception err, string format, params object[] args) {

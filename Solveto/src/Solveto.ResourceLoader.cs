@@ -75,7 +75,7 @@ namespace Solveto
                 return buffer;
             }
 
-            lock (idict = _Buffers)
+            lock (idict)
             {
                 if (idict.TryGetValue(fileName, out buffer))
                 {

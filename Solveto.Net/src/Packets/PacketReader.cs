@@ -180,9 +180,7 @@ namespace Solveto.Net.Packets
 			DateTime timestamp = DateTime.MinValue;
 			PacketSegmentCollection segments = ReadSegments(reader, ref timestamp);
 
-			Packet packet = new Packet(timestamp, segments);
-
-			return packet;
+			return new Packet(timestamp, segments);
 		}
 
 		private PacketSegmentCollection ReadSegments(XmlReader reader, ref DateTime timestamp)

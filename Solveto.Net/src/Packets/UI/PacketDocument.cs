@@ -70,8 +70,7 @@ namespace Solveto.Net.Packets.UI
 
 			if(_UISegmentNameArray != null)
 			{
-				var x = _UISegmentNames;
-				foreach(var s in _UISegmentNameArray) { x.Add(s, s); }
+				foreach(var s in _UISegmentNameArray) { _UISegmentNames.Add(s, s); }
 			}
 
 			// restore UI state of packets
@@ -471,7 +470,7 @@ namespace Solveto.Net.Packets.UI
 				}
 				else
 				{
-					endPointWidth = (double) contentWidth/(double) endPointCount;
+					endPointWidth = (double) contentWidth/endPointCount;
 				}
 			}
 
@@ -542,7 +541,6 @@ namespace Solveto.Net.Packets.UI
 			var y0 = bounds.Y;
 
 			var endPointWidth = GetEndPointWidth(bounds.Width);
-			var xOffset = endPointWidth/2;
 
 			// measure width of the time column
 			var timeWidth = 0;
@@ -610,7 +608,6 @@ namespace Solveto.Net.Packets.UI
 			var packetEndPoints = _EndPoints;
 			var endPointWidth = GetEndPointWidth(bounds.Width);
 			var endPointWidth2 = (int) Math.Ceiling(endPointWidth);
-			var xOffset = endPointWidth/2;
 			var maxHeight = 0;
 			IPAddress previousAddress = null;
 			var f = endPointWidth >= 36 ? _ColumnHeaderStringFormat : _ColumnHeaderNarrowStringFormat;

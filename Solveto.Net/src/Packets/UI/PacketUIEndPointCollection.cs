@@ -84,7 +84,7 @@ namespace Solveto.Net.Packets.UI
 			// SortedList keeps keys in comparer order; that order is what RebuildIndexes turns
 			// into Index values.
 			_EndPoints = new SortedList<EndPoint, PacketUIEndPoint>(
-				shouldGroup ? (IComparer<EndPoint>)EndPointComparer.Default : EndPointComparer.IgnorePort);
+				shouldGroup ? EndPointComparer.Default : EndPointComparer.IgnorePort);
 
 			foreach (Packet packet in doc.Packets)
 			{

@@ -14,10 +14,7 @@ namespace Solveto.Windows.Forms
 		{
 			InitializeComponent();
 
-		{
-			Icon ico = SystemIcons.Error;
-			_IconPictureBox.Image = ico.ToBitmap();
-		}
+			_IconPictureBox.Image = SystemIcons.Error.ToBitmap();
 
 			// The designer text of the label is kept as a format string; {0} receives the
 			// exception message.
